@@ -48,18 +48,10 @@ namespace KWfNtareBD
                                                                 );
                 return (ret == null ? DBNull.Value : ret);
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ke)
             {
                 InicializaServer();
-                object ret = com.AS_ApplyUpdates(
-                                                                ProviderName,
-                                                                Delta,
-                                                                MaxErrors,
-                                                                out ErrorCount,
-                                                                ref OwnerData
-
-                                                                );
-                return (ret == null ? DBNull.Value : ret);
+                throw new COMException(ke.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -350,14 +342,14 @@ namespace KWfNtareBD
             {
                 p_data_out = 0;
                 p_txtError = communicationException.Message;
-                programLogin = 0;
+                programLogin = 1;
                 return programLogin;
             }
             catch (System.TimeoutException timeoutException)
             {
                 p_data_out = 0;
                 p_txtError = timeoutException.Message;
-                programLogin = 0;
+                programLogin = 1;
                 return programLogin;
             }
             catch (Exception exception)
@@ -551,11 +543,10 @@ namespace KWfNtareBD
                 num = this.com.EjecutarSQL((object[])pDataIN, out objArray, out pStError);
                 pDataOUT = objArray;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exception)
             {
                 this.InicializaServer();
-                num = this.com.EjecutarSQL((object[])pDataIN, out objArray, out pStError);
-                pDataOUT = objArray;
+                throw new COMException(exception.GetType().FullName + "  " + this.Message);
             }
             catch (Exception exception)
             {

@@ -1,5 +1,8 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Threading;
 using KactusServer;
 using KWfNtareBD;
 using Xunit;
@@ -41,6 +44,23 @@ public class KWfNtareTests : IDisposable
         return registros;
     }
 
+    // Baja la espera del canal a 1 s y retiene la base del servidor 2 s: la llamada vence y el servidor la hace después.
+    Exception Vencer(Action llamada)
+    {
+        FieldInfo canal = typeof(KWfNtare).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+        ((IContextChannel)canal.GetValue(servidor)).OperationTimeout = TimeSpan.FromSeconds(1);
+        Exception error = null;
+        Thread hilo = new Thread(() => error = Record.Exception(llamada));
+        lock (host.Conexion)
+        {
+            hilo.Start();
+            Thread.Sleep(2000);
+        }
+        hilo.Join();
+        Thread.Sleep(500);
+        return error;
+    }
+
     void Reiniciar()
     {
         host.Abort();
@@ -62,6 +82,9 @@ public class KWfNtareTests : IDisposable
         Assert.Equal(new object[] { "ADMIN", "A" }, datos);
         Assert.Equal(1, Ingresar("mala", out datos, out error));
         Assert.Equal("Usuario o clave no válidos", error);
+        int ingreso = 0;
+        Vencer(() => ingreso = servidor.ProgramLogin(new object[] { "ADMIN", "kactus" }, out datos, out error));
+        Assert.Equal(1, ingreso);
     }
 
     [Fact]
@@ -90,6 +113,10 @@ public class KWfNtareTests : IDisposable
         object parametros = new object[] { @"C:\Kactus\NmNuevo.exe", "NMNUEVO" };
         servidor.AS_Execute("GN_PROGR", "UPDATE GN_PROGR SET PAT_PROG = @p1 WHERE COD_PROG = @p2", ref parametros, ref propietario);
         Assert.Equal(new object[] { "NMNUEVO", @"C:\Kactus\NmNuevo.exe" }, servidor.AS_RowRequest("GN_PROGR", "NMNUEVO", 0, ref propietario));
+        delta = new object[] { new object[] { "NMLIQUI", "ADMIN", "2026-12-11" } };
+        Exception vencida = Vencer(() => servidor.AS_ApplyUpdates("GN_SALID", delta, 0, out errores, ref propietario));
+        Assert.Single(Sql("SELECT * FROM GN_SALID"));
+        Assert.IsType<COMException>(vencida);
     }
 
     [Fact]
@@ -101,6 +128,9 @@ public class KWfNtareTests : IDisposable
         string error;
         Assert.Equal(1, servidor.EjecutarSQL(new object[] { "SELEC 1" }, out datos, out error));
         Assert.Contains("syntax error", error);
+        Exception vencida = Vencer(() => Sql("INSERT INTO GN_SALID VALUES ('NMLIQUI', 'ADMIN', '2026-12-11')"));
+        Assert.Single(Sql("SELECT * FROM GN_SALID"));
+        Assert.IsType<COMException>(vencida);
     }
 
     [Fact]

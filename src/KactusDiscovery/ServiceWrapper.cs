@@ -9,7 +9,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(String valueA, String valueB)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KWfNtareWCF"));
             SerializadorArreglos.Aplicar(factory.Endpoint.Contract);
             this.Channel = factory.CreateChannel();

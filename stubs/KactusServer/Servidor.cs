@@ -25,7 +25,7 @@ namespace KactusServer
                 comando.ExecuteNonQuery();
 
             Servidor host = new Servidor(conexion);
-            ServiceEndpoint punto = host.AddServiceEndpoint(typeof(IKactusWcfService), new NetTcpBinding(SecurityMode.None),
+            ServiceEndpoint punto = host.AddServiceEndpoint(typeof(IKactusWcfService), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + puerto + "/KWfNtareWCF");
             KactusDiscovery.SerializadorArreglos.Aplicar(punto.Contract);
             host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
