@@ -14,8 +14,8 @@ namespace KWfNtareBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -302,16 +302,16 @@ namespace KWfNtareBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(String valueA, string valueB)
+        public void Set_Appserver(String pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService> serviceWrapper = new KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService>(valueA, valueB);
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService> serviceWrapper = new KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService>(pStServidor, pStPuerto);
             this.com = serviceWrapper.Channel;
         }
 

@@ -7,7 +7,7 @@ namespace KWfNtareBD
     [Guid("7F2CD0D4-E485-4802-95DA-37DA2DE228E6")]
     public interface IKWfNtare
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

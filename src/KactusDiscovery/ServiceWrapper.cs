@@ -7,10 +7,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(String valueA, String valueB)
+        public ServiceWrapper(String servidor, String puerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KWfNtareWCF"));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/KWfNtareWCF"));
             SerializadorArreglos.Aplicar(factory.Endpoint.Contract);
             this.Channel = factory.CreateChannel();
         }
