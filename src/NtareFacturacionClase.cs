@@ -328,9 +328,8 @@ namespace KWfNtareBD
             try
             {
                 this.g_data_in = p_data_in;
-                object[] p_data_in1 = (object[])p_data_in;
                 object[] p_data_out1 = null;
-                programLogin = this.com.ProgramLogin(p_data_in1, out p_data_out1, out p_txtError);
+                programLogin = this.com.ProgramLogin((object[])p_data_in, out p_data_out1, out p_txtError);
                 p_data_out = p_data_out1;
                 return programLogin;
             }
@@ -342,15 +341,13 @@ namespace KWfNtareBD
             {
                 p_data_out = 0;
                 p_txtError = communicationException.Message;
-                programLogin = 1;
-                return programLogin;
+                return 1;
             }
             catch (System.TimeoutException timeoutException)
             {
                 p_data_out = 0;
                 p_txtError = timeoutException.Message;
-                programLogin = 1;
-                return programLogin;
+                return 1;
             }
             catch (Exception exception)
             {
@@ -362,7 +359,7 @@ namespace KWfNtareBD
         {
             int generic;
             object[] objArray;
-            if ((pDataIN is DBNull ? false : true))
+            if (!(pDataIN is DBNull))
             {
                 objArray = (object[])pDataIN;
             }
@@ -374,9 +371,8 @@ namespace KWfNtareBD
             try
             {
                 object[] array = null;
-                int num = this.com.Generic(objArray, out array);
+                generic = this.com.Generic(objArray, out array);
                 pDataOUT = array;
-                generic = num;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -451,9 +447,8 @@ namespace KWfNtareBD
         {
             try
             {
-                object[] pArrPrograma1 = (object[])pArrPrograma;
                 object[] pDataOUT1 = null;
-                this.com.BuscarPathProgramaArreglo(pArrPrograma1, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
                 pDataOUT = pDataOUT1;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -560,11 +555,9 @@ namespace KWfNtareBD
             int num;
             try
             {
-                object[] pDataIN1 = (object[])pDataIN;
                 object[] pDataOUT1 = null;
-                int num1 = this.com.BorrarNM_AUSEN(pDataIN1, out pDataOUT1, out pError);
+                num = this.com.BorrarNM_AUSEN((object[])pDataIN, out pDataOUT1, out pError);
                 pDataOUT = pDataOUT1;
-                num = num1;
             }
             catch (System.ServiceModel.FaultException ex)
             {
